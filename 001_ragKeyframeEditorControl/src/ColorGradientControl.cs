@@ -2282,7 +2282,7 @@ namespace ragKeyframeEditorControl
 			// The default gradient is red, green, blue, fully opaque.
 			AddColorKey(0,		new Vector4(1, 0, 0, 1));
 			AddColorKey(0.5f,   new Vector4(0, 1, 0, 1));
-			AddColorKey(1,		new Vector4(0, 0, 1, 1));
+			AddColorKey(1f,		new Vector4(0, 0, 1, 1));
 			AddAlphaKey(0,		new Vector4(1, 1, 1, 1));
 		}
 
