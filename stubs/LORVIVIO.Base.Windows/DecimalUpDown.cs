@@ -1,0 +1,65 @@
+// Stand-in for the DecimalUpDown control of the LORVIVIO.Base.Windows library, which is not to be
+// had here: only what the track viewer's KeyDataPresenter uses. A text box edits Value, and two
+// buttons step it; Value is written as a boxed decimal.
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+
+namespace LORVIVIO.Base.Windows.Controls
+{
+    public class DecimalUpDown : UserControl
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(object), typeof(DecimalUpDown),
+            new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object Value
+        {
+            get { return GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        public DecimalUpDown()
+        {
+            TextBox text = new TextBox();
+            // The text box commits on losing focus, or at once through its binding's UpdateSource.
+            text.SetBinding(TextBox.TextProperty, new Binding("Value") { Source = this, Converter = new TextConverter() });
+
+            RepeatButton up = new RepeatButton() { Content = "+", Width = 18 };
+            RepeatButton down = new RepeatButton() { Content = "-", Width = 18 };
+            up.Click += delegate { Step(0.1m); };
+            down.Click += delegate { Step(-0.1m); };
+
+            DockPanel panel = new DockPanel();
+            DockPanel.SetDock(up, Dock.Right);
+            DockPanel.SetDock(down, Dock.Right);
+            panel.Children.Add(up);
+            panel.Children.Add(down);
+            panel.Children.Add(text);
+            Content = panel;
+        }
+
+        private void Step(decimal delta)
+        {
+            Value = Convert.ToDecimal(Value, CultureInfo.InvariantCulture) + delta;
+        }
+
+        private class TextConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return System.Convert.ToDecimal(value, CultureInfo.InvariantCulture).ToString("0.####", CultureInfo.InvariantCulture);
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                decimal d;
+                if (decimal.TryParse((string)value, NumberStyles.Number, CultureInfo.InvariantCulture, out d))
+                    return d;
+                return DependencyProperty.UnsetValue;
+            }
+        }
+    }
+}
