@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Collections;
+using MessageHandling;
 
 namespace ParticleEditor
 {
@@ -676,7 +677,7 @@ namespace ParticleEditor
         {
             // The keyframe UI parses the raw buffer itself, so its read position is left untouched
             // here.
-            KeyframeEditorFormBase.UpdateKeyframeUI(obj.m_Data);
+            TrackViewerFormBase.UpdateKeyframeUI(obj.m_Data);
         }
 
         private void OnUpdateSaveProgress(tcpComObj obj)

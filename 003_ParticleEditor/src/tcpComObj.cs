@@ -1,5 +1,7 @@
 #region
 
+using MessageHandling;
+
 
 #endregion
 
