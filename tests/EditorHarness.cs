@@ -37,9 +37,16 @@ namespace Tests
 		{
 			object o = typeof(main).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
 			if (o is ToolStripMenuItem)
+			{
 				((ToolStripMenuItem)o).PerformClick();
-			else
-				((Button)o).PerformClick();
+				return;
+			}
+			// A button can only be clicked on the tab that is showing.
+			Control page = (Control)o;
+			while (!(page is TabPage))
+				page = page.Parent;
+			Get<TabControl>("m_Tabs").SelectedTab = (TabPage)page;
+			((Button)o).PerformClick();
 		}
 	}
 

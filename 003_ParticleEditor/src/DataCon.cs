@@ -361,7 +361,9 @@ namespace ParticleEditor
 
         private void OnReceiveEffectList(tcpComObj obj)
         {
-            // The effect list is rebuilt from scratch on every reply.
+            // The effect list is rebuilt on every reply; the details already received for a name
+            // are carried over from the previous list.
+            List<DataMod.dtaObject> oldList = new List<DataMod.dtaObject>(m_DataModel.m_EffectRuleList);
             m_DataModel.m_EffectRuleList.Clear();
             
             tcpByteBuffer msg = obj.m_Data;
@@ -390,7 +392,7 @@ namespace ParticleEditor
                 // after the Clear above, so each one starts from zero.
                 obj2.m_RefCount++;
 
-                DataMod.dtaObject oldObj = m_DataModel.GetObject(m_DataModel.m_EffectRuleList, name);
+                DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {
@@ -404,6 +406,7 @@ namespace ParticleEditor
         {
             // The emitter list is rebuilt in the same way as the effect list; duplicate names
             // collapse into a single entry.
+            List<DataMod.dtaObject> oldList = new List<DataMod.dtaObject>(m_DataModel.m_EmitRuleList);
             m_DataModel.m_EmitRuleList.Clear();
 
             tcpByteBuffer msg = obj.m_Data;
@@ -427,7 +430,7 @@ namespace ParticleEditor
                 obj2.m_ClassName = "ptxEmitterRule";
                 obj2.m_RefCount++;
 
-                DataMod.dtaObject oldObj = m_DataModel.GetObject(m_DataModel.m_EmitRuleList, name);
+                DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {
@@ -442,6 +445,7 @@ namespace ParticleEditor
             // The particle rule list is rebuilt in the same way. Entries are tagged
             // "ptxparticlerule", which is the same string OnReceivePtxRuleInfo checks when it
             // creates the rule object.
+            List<DataMod.dtaObject> oldList = new List<DataMod.dtaObject>(m_DataModel.m_PtxRuleList);
             m_DataModel.m_PtxRuleList.Clear();
 
             tcpByteBuffer msg = obj.m_Data;
@@ -465,7 +469,7 @@ namespace ParticleEditor
                 obj2.m_ClassName = "ptxparticlerule";
                 obj2.m_RefCount++;
 
-                DataMod.dtaObject oldObj = m_DataModel.GetObject(m_DataModel.m_PtxRuleList, name);
+                DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {

@@ -113,6 +113,8 @@ namespace ParticleEditor
 
         public void CloseIfUnused(MessageHandling.tcpByteBuffer response)
         {
+            // Mono ignores Close on a disabled form, so the form is enabled before either answer.
+            this.Enabled = true;
             if (response.Read_bool())
                 this.Enabled = true;
             else

@@ -235,11 +235,9 @@ namespace ParticleEditor
             box.Items.Clear();
             foreach (DataMod.dtaObject o in list)
                 box.Items.Add(o.m_Name);
+            box.SelectedItem = selected;
             box.EndUpdate();
             m_Updating = false;
-
-            // The rebuilt list holds no rule details, so the kept selection asks for them again.
-            box.SelectedItem = selected;
             TrackViewerFormBase.FindAndCloseUnusedForms();
         }
 
@@ -360,6 +358,7 @@ namespace ParticleEditor
             if (m_Updating || name == null)
                 return;
 
+            m_CurEffect = name;
             m_PlayControlForm.m_CurEffectName = name;
             m_DataCon.SendPlayControl();
             m_DataCon.RequestEffectInfo(name);
@@ -594,8 +593,11 @@ namespace ParticleEditor
         private void m_ListEmitters_SelectedIndexChanged(object sender, EventArgs e)
         {
             string name = m_ListEmitters.SelectedItem as string;
-            if (!m_Updating && name != null)
-                m_DataCon.RequestEmitterInfo(name);
+            if (m_Updating || name == null)
+                return;
+
+            m_CurEmitter = name;
+            m_DataCon.RequestEmitterInfo(name);
         }
 
         public void DisplayEmitter(string name)
@@ -674,8 +676,11 @@ namespace ParticleEditor
         private void m_ListPtxRules_SelectedIndexChanged(object sender, EventArgs e)
         {
             string name = m_ListPtxRules.SelectedItem as string;
-            if (!m_Updating && name != null)
-                m_DataCon.RequestPtxRuleInfo(name);
+            if (m_Updating || name == null)
+                return;
+
+            m_CurPtxRule = name;
+            m_DataCon.RequestPtxRuleInfo(name);
         }
 
         private void ShowTextureFrames(string texture)
