@@ -28,8 +28,7 @@ namespace Tests
 				Assert.Equal(new[] { "Colour Tint", "Zoom" }, ed.Get<ListBox>("m_ListEffectKeyframes").Items.Cast<object>().Select(o => o.ToString()));
 
 				ed.Get<ComboBox>("m_ComboDataVolume").SelectedItem = "box";
-				Session.Until(() => s.m_Game.m_Effects.Find(r => r.m_Name == "fire").m_DataVolumeType == 2);
-				Assert.Contains("kMSG_SEND_EFFECTINFO fire drawlist=default volume=2", s.Log);
+				Session.Until(() => s.Log.Contains("kMSG_SEND_EFFECTINFO fire drawlist=default volume=2"));
 
 				ComboBox texture = ed.Get<ComboBox>("m_ComboTexture");
 				s.Select("m_ListPtxRules", "smoke_sprite", () => (texture.SelectedItem as string) == "smoke_tex");
