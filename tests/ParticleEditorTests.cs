@@ -160,11 +160,17 @@ namespace Tests
 			{
 				s.m_Editor.Left = 61;
 				s.m_Editor.Get<ptxSubSection>("m_SectionEffects").Height = 123;
+				ptxForm.m_ConfigFile.IniWriteValue("PlayControl", "LEFT", "0");
+				s.m_Editor.Click("m_MenuPlayControl");
+				s.m_Editor.m_PlayControlForm.Left = 47;
+				s.m_Editor.m_PlayControlForm.Close();
 			}
 			using (Session s = new Session(connect: false))
 			{
 				Assert.Equal(61, s.m_Editor.Left);
 				Assert.Equal(123, s.m_Editor.Get<ptxSubSection>("m_SectionEffects").Height);
+				s.m_Editor.Click("m_MenuPlayControl");
+				Assert.Equal(47, s.m_Editor.m_PlayControlForm.Left);
 			}
 		}
 

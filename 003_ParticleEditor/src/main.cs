@@ -190,6 +190,13 @@ namespace ParticleEditor
         {
             Close();
         }
+
+        //persistent windows only hide, so close them as non-persistent to save their settings
+        private void main_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            m_PlayControlForm.Persistant = false;
+            m_PlayControlForm.Close();
+        }
         #endregion
 
         #region Prompts
@@ -1927,6 +1934,7 @@ namespace ParticleEditor
             this.MainMenuStrip = this.m_Menu;
             this.Name = "main";
             this.Text = "Particle Editor";
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.main_FormClosed);
             this.m_TcpClient.OnConnect += new ParticleEditor.tcpComClient.tcpComClientEventDelegate(this.m_TcpClient_OnConnect);
             this.m_TcpClient.OnDisconnect += new ParticleEditor.tcpComClient.tcpComClientEventDelegate(this.m_TcpClient_OnDisconnect);
             this.m_PanelPtxRulesDetails.ResumeLayout(false);

@@ -1,6 +1,6 @@
 // Stand-in for the DecimalUpDown control of the LORVIVIO.Base.Windows library, which is not to be
 // had here: only what the track viewer's KeyDataPresenter uses. A text box edits Value, and two
-// buttons step it; Value is written as a boxed decimal.
+// buttons step it; Value is a decimal.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -12,12 +12,12 @@ namespace LORVIVIO.Base.Windows.Controls
 {
     public class DecimalUpDown : UserControl
     {
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(object), typeof(DecimalUpDown),
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(decimal), typeof(DecimalUpDown),
             new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
-        public object Value
+        public decimal Value
         {
-            get { return GetValue(ValueProperty); }
+            get { return (decimal)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 
@@ -27,8 +27,9 @@ namespace LORVIVIO.Base.Windows.Controls
             // The text box commits on losing focus, or at once through its binding's UpdateSource.
             text.SetBinding(TextBox.TextProperty, new Binding("Value") { Source = this, Converter = new TextConverter() });
 
-            RepeatButton up = new RepeatButton() { Content = "+", Width = 18 };
-            RepeatButton down = new RepeatButton() { Content = "-", Width = 18 };
+            // The buttons take no focus, so Return still comes from the text box.
+            RepeatButton up = new RepeatButton() { Content = "+", Width = 18, Focusable = false };
+            RepeatButton down = new RepeatButton() { Content = "-", Width = 18, Focusable = false };
             up.Click += delegate { Step(0.1m); };
             down.Click += delegate { Step(-0.1m); };
 
@@ -43,14 +44,14 @@ namespace LORVIVIO.Base.Windows.Controls
 
         private void Step(decimal delta)
         {
-            Value = Convert.ToDecimal(Value, CultureInfo.InvariantCulture) + delta;
+            Value += delta;
         }
 
         private class TextConverter : IValueConverter
         {
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                return System.Convert.ToDecimal(value, CultureInfo.InvariantCulture).ToString("0.####", CultureInfo.InvariantCulture);
+                return ((decimal)value).ToString("0.####", CultureInfo.InvariantCulture);
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
