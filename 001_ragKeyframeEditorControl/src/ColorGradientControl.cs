@@ -853,7 +853,7 @@ namespace ragKeyframeEditorControl
 
 			// Example: range 0..1, workspace 520 wide at left 16, time 0.5 gives l = 276, and the
 			// 11 px panel is centred with Left 271.
-			int l = (int)((peg.m_KeyData.m_Time / (m_XRange.y - m_XRange.x)) * (float)PanelWorkspace.Width);
+			int l = (int)(((peg.m_KeyData.m_Time - m_XRange.x) / (m_XRange.y - m_XRange.x)) * (float)PanelWorkspace.Width);
 			l += PanelWorkspace.Left;
 			peg.m_Panel.Left = l - (peg.m_Panel.Width / 2);
 
@@ -1070,7 +1070,7 @@ namespace ragKeyframeEditorControl
 		public KeyPeg AddColorKey(int pos, Vector4 color, Keyframe midpoint)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 
 			return AddColorKey(ntime, color, midpoint);
 		}
@@ -1078,7 +1078,7 @@ namespace ragKeyframeEditorControl
 		public KeyPeg AddColorKey(int pos, Vector4 color)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 
 			return AddColorKey(ntime, color, null);
 		}
@@ -1144,7 +1144,7 @@ namespace ragKeyframeEditorControl
 			SortPegColorArray();
 
 			if (midpoint != null)
-				CreateMidPoint(Keypeg, midpoint.m_Time / (Keypeg.m_KeyData.m_Time + Keypeg.m_PrevKeyPeg.m_KeyData.m_Time));
+				CreateMidPoint(Keypeg, (midpoint.m_Time - Keypeg.m_PrevKeyPeg.m_KeyData.m_Time) / (Keypeg.m_KeyData.m_Time - Keypeg.m_PrevKeyPeg.m_KeyData.m_Time));
 			else
 				CreateMidPoint(Keypeg);
 
@@ -1167,7 +1167,7 @@ namespace ragKeyframeEditorControl
 		public KeyPeg AddAlphaKey(int pos, Vector4 color, Keyframe midpoint)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 
 			return AddAlphaKey(ntime, color, midpoint);
 		}
@@ -1175,7 +1175,7 @@ namespace ragKeyframeEditorControl
 		public KeyPeg AddAlphaKey(int pos, Vector4 color)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 
 			return AddAlphaKey(ntime, color, null);
 		}
@@ -1230,7 +1230,7 @@ namespace ragKeyframeEditorControl
 			SortPegAlphaArray();
 
 			if (midpoint != null)
-				CreateMidPoint(Keypeg, midpoint.m_Time / (Keypeg.m_KeyData.m_Time + Keypeg.m_PrevKeyPeg.m_KeyData.m_Time));
+				CreateMidPoint(Keypeg, (midpoint.m_Time - Keypeg.m_PrevKeyPeg.m_KeyData.m_Time) / (Keypeg.m_KeyData.m_Time - Keypeg.m_PrevKeyPeg.m_KeyData.m_Time));
 			else
 				CreateMidPoint(Keypeg);
 
@@ -1429,7 +1429,7 @@ namespace ragKeyframeEditorControl
 					if (kfC.AIsMidpointOf(kfB, kfA))
 					{
 						AddAlphaKey(kfA.m_Time, kfA.m_ColorRGB, kfC);
-						i += 2;
+						i += 1;
 					}
 					else
 						AddAlphaKey(kfC.m_Time, kfC.m_ColorRGB);
@@ -1451,7 +1451,7 @@ namespace ragKeyframeEditorControl
 					if (kfC.RGBIsMidpointOf(kfB, kfA))
 					{
 						AddColorKey(kfA.m_Time, kfA.m_ColorRGB, kfC);
-						i += 2;
+						i += 1;
 					}
 					else
 						AddColorKey(kfC.m_Time, kfC.m_ColorRGB);
@@ -1665,14 +1665,14 @@ namespace ragKeyframeEditorControl
 		private Keyframe GetColorFromPegArray(int pos, List<KeyPeg> list)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 			return GetColorFromPegArray(ntime, list);
 		}
 
 		private Keyframe GetColorFromKeyframeArray(int pos, List<Keyframe> list)
 		{
 			float pixel_to_u = (m_XRange.y - m_XRange.x) / PanelWorkspace.Width;
-			float ntime = pos * pixel_to_u;
+			float ntime = pos * pixel_to_u + m_XRange.x;
 			return GetColorFromKeyframeArray(ntime, list);
 		}
 
@@ -1872,6 +1872,7 @@ namespace ragKeyframeEditorControl
 				int B = (int)System.Math.Round((rgb.z * 255f), MidpointRounding.AwayFromZero);
 				Pen p = new Pen(Color.FromArgb(A, R, G, B));
 				m_OffScreenDC.DrawLine(p, new Point(i, 0), new Point(i, PanelWorkspace.Height));
+				p.Dispose();
 			}
 		}
 
@@ -1909,7 +1910,7 @@ namespace ragKeyframeEditorControl
 				{
 					Vector4 kfHSB = keyframe.m_ColorHSB;
 					kfHSB = HSBToRGB(kfHSB);
-					max = Color.FromArgb(A, (int)System.Math.Round((kfHSB.x * 255f) + 0.5f), (int)System.Math.Round((kfHSB.y * 255f) + .5f), (int)System.Math.Round((kfHSB.z * 255f) + .5f));
+					max = Color.FromArgb(A, (int)System.Math.Round((kfHSB.x * 255f), MidpointRounding.AwayFromZero), (int)System.Math.Round((kfHSB.y * 255f), MidpointRounding.AwayFromZero), (int)System.Math.Round((kfHSB.z * 255f), MidpointRounding.AwayFromZero));
 				}
 				else
 				{
@@ -1923,6 +1924,7 @@ namespace ragKeyframeEditorControl
 
 
 				m_OffScreenDC.FillRectangle(b, i, 0, 1, PanelWorkspace.Height);
+				b.Dispose();
 			}
 		}
 
@@ -1952,7 +1954,7 @@ namespace ragKeyframeEditorControl
 
 
 				old = k;
-				float pos = k.m_Time / (m_XRange.y - m_XRange.x);
+				float pos = (k.m_Time - m_XRange.x) / (m_XRange.y - m_XRange.x);
 
 				blend.Colors[n] = Color.FromArgb(A, R, G, B);
 				blend.Positions[n] = pos;
@@ -1977,6 +1979,7 @@ namespace ragKeyframeEditorControl
 			b.InterpolationColors = blend;
 
 			m_OffScreenDC.FillRectangle(b, 0, 0, PanelWorkspace.Width, PanelWorkspace.Height);
+			b.Dispose();
 		}
 
 		/// <summary>
@@ -1990,6 +1993,7 @@ namespace ragKeyframeEditorControl
 				Color.FromArgb(204, 204, 204), Color.FromArgb(255, 255, 255));
 
 			m_OffScreenDC.FillRectangle(m_CheckBoard, 0, 0, PanelWorkspace.Width, PanelWorkspace.Height);
+			m_CheckBoard.Dispose();
 
 
 			if (m_PegDataArray.Count >= 1)
@@ -2083,6 +2087,7 @@ namespace ragKeyframeEditorControl
 			cc.Location = p;
 			cc.OnValueChanged += new OpacitySlider.ValueChangedEventHandler(OnAlphaChanged);
 			cc.ShowDialog(this);
+			cc.Dispose();
 		}
 
 		private void KeyPeg_MouseDown(object sender, MouseEventArgs e)
@@ -2297,6 +2302,12 @@ namespace ragKeyframeEditorControl
 				{
 					components.Dispose();
 				}
+				m_OffScreenDC.Dispose();
+				m_OffScreenBmp.Dispose();
+				m_CPegSelectedBmp.Dispose();
+				m_CPegUnSelectedBmp.Dispose();
+				m_APegSelectedBmp.Dispose();
+				m_APegUnSelectedBmp.Dispose();
 			}
 			base.Dispose( disposing );
 		}
