@@ -21,7 +21,7 @@ namespace Tests
 			Assert.Equal(10, h.PhaseToPixel(0.25), 6);
 			Assert.Equal(110, h.PhaseToPixel(0.75), 6);
 			Assert.Equal(0.5, h.PixelToPhase(60), 6);
-			// Outside the insets the phase is clamped to 0..1.
+			// Outside the insets the phase is clamped to the phase range.
 			Assert.Equal(1, h.PixelToPhase(10000), 6);
 			Assert.Equal(60, h.DisplayToPixel(100), 6);
 			Assert.Equal(100, h.PixelToDisplay(60), 6);
@@ -31,6 +31,13 @@ namespace Tests
 			Assert.Equal(110, v.PhaseToPixel(0), 6);
 			Assert.Equal(10, v.PhaseToPixel(1), 6);
 			Assert.Equal(0.25, v.PixelToPhase(85), 6);
+
+			WindowedTimeLine wide = new WindowedTimeLine(false, Axis.X);
+			wide.PixelLength = 120;
+			wide.SetPhase(-1, 3);
+			wide.SetPhaseView(-1, 3);
+			Assert.Equal(2, wide.PixelToPhase(85), 6);
+			Assert.Equal(-1, wide.PixelToPhase(-10000), 6);
 		}
 
 		[Fact]

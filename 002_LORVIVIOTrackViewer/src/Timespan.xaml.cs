@@ -59,8 +59,14 @@ namespace LORVIVIO.TrackViewer
 
 		public void DataContext_Changed(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			// Handlers are added each time the context changes and are never removed, so an
-			// earlier manager keeps this control subscribed.
+			// The previous manager's handlers are removed, so each change leaves one pair.
+			TrackManager old = e.OldValue as TrackManager;
+			if (old != null)
+			{
+				old.VertTimeline.RangeChanged -= this.TimeLineRange_Changed;
+				old.HorizTimeline.RangeChanged -= this.TimeLineRange_Changed;
+			}
+
 			TrackManager manager = this.DataContext as TrackManager;
 			if (manager == null)
 			{

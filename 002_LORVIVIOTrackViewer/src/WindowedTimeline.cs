@@ -513,10 +513,10 @@ namespace LORVIVIO.TrackViewer
 				phase = rage.math.RampValueUnclamped( t, this.EndInsetPixels, this.PixelLength - this.EndInsetPixels, this.PhaseViewMin, this.PhaseViewMax );
 			}
 
-			// The result is clamped to 0..1 whatever PhaseMin and PhaseMax are, so pixels outside
-			// the insets land on the nearest end.
-			if( phase > 1 ) phase = 1;
-			else if( phase < 0 ) phase = 0;
+			// The result is clamped to PhaseMin..PhaseMax, so pixels outside the insets land on
+			// the nearest end.
+			if( phase > this.PhaseMax ) phase = this.PhaseMax;
+			else if( phase < this.PhaseMin ) phase = this.PhaseMin;
 
 			return phase;
 		}
