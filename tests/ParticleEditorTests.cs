@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using MessageHandling;
@@ -38,6 +40,79 @@ namespace Tests
 
 				ed.m_PlayControlForm.m_TimeScalar.Value = 2.5m;
 				Session.Until(() => s.Log.Contains("kMSG_SEND_PLAY_CONTROL_INFO effect=fire timescale=2.5"));
+
+				// Reconnecting fills the lists anew; the clip regions come after the domain types.
+				ed.Disconnect();
+				PtxClipRegions.m_clipRegionData.Clear();
+				ed.Click("m_MenuConnect");
+				Session.Until(() => PtxClipRegions.m_clipRegionData.Count == 2);
+				Assert.Equal(new[] { "box", "sphere", "cylinder", "vortex" }, DataMod.m_SDataMod.m_DomainTypes);
+			}
+		}
+
+		class TickClient : tcpComClient
+		{
+			public void Tick()
+			{
+				Update(this, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Ticks the client, without the message loop, until cond holds; returns what a tick threw.
+		/// </summary>
+		static Exception TickUntil(TickClient client, Func<bool> cond)
+		{
+			Exception thrown = null;
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (!cond() && DateTime.Now < end)
+			{
+				try { client.Tick(); }
+				catch (Exception e) { thrown = e; }
+				System.Threading.Thread.Sleep(5);
+			}
+			Assert.True(cond());
+			return thrown;
+		}
+
+		[Fact]
+		public void ClientKeepsItsOwnConnectionAndDropsFailedAndBrokenPackets()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			TickClient client = new TickClient() { Address = "127.0.0.1", Port = port };
+			TickClient other = new TickClient() { Address = "127.0.0.1", Port = port };
+			try
+			{
+				client.Start();
+				Socket game = listener.AcceptSocket();
+
+				// Another client that disconnects leaves this one connected.
+				other.Start();
+				other.Stop();
+				Assert.True(client.IsConnected());
+
+				// A message whose handler throws is not handled again.
+				int handled = 0;
+				client.OnCompleteBuffer += delegate { handled++; throw new InvalidOperationException("bad message"); };
+				game.Send(new byte[] { 4, 0, 0, 0, 99, 0, 0, 0 });
+				TickUntil(client, () => handled > 0);
+				client.Tick();
+				client.Tick();
+				Assert.Equal(1, handled);
+
+				// The game closing in the middle of a message disconnects the client.
+				game.Send(new byte[] { 10, 0, 0, 0, 99, 0, 0 });
+				game.Close();
+				Assert.Null(TickUntil(client, () => !client.IsConnected()));
+			}
+			finally
+			{
+				client.Stop();
+				client.Dispose();
+				other.Dispose();
+				listener.Stop();
 			}
 		}
 

@@ -484,6 +484,7 @@ namespace ParticleEditor
             // Each name is put in every usage list whose bit is set. Bit 0x1 is emitter, 0x2 is
             // velocity and 0x4 is attractor. For example, a usage byte of 0x5 puts the name in
             // both the emitter and the attractor lists.
+            DataMod.m_SDataMod.m_DomainTypes.Clear();
             DataMod.m_SDataMod.m_EmitterDomainTypes.Clear();
             DataMod.m_SDataMod.m_VelocityDomainTypes.Clear();
             DataMod.m_SDataMod.m_AttractorDomainTypes.Clear();
@@ -1437,7 +1438,8 @@ namespace ParticleEditor
             msg.Write_u32(kMSG_CHANGE_SHADER_EVENT);
             msg.Write_const_char(rulename);
             msg.Write_const_char(shadername);
-            objBehavior.m_Shader.WriteToByteBuffer(msg);
+            if (objBehavior != null)
+                objBehavior.m_Shader.WriteToByteBuffer(msg);
             msg.EndTCPBuffer();
 
             m_Connection.SendByteBuffer(msg);

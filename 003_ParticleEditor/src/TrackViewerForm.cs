@@ -273,10 +273,10 @@ namespace ParticleEditor
 
                 }
 
-                f.x = val[0] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin);
-                f.y = val[1] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin);
-                f.z = val[2] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin);
-                f.w = val[3] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin);
+                f.x = val[0] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin) + (float)m_Tv.TM.CommonData.YMin;
+                f.y = val[1] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin) + (float)m_Tv.TM.CommonData.YMin;
+                f.z = val[2] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin) + (float)m_Tv.TM.CommonData.YMin;
+                f.w = val[3] * (float)(m_Tv.TM.CommonData.YMax - m_Tv.TM.CommonData.YMin) + (float)m_Tv.TM.CommonData.YMin;
 
                 ret.Add(f);
             }
@@ -307,6 +307,7 @@ namespace ParticleEditor
             float min = 10000;
             float max = -10000;
             int cur = 0;
+            m_Tg.Tracks.Clear();
             foreach (string i in uidata.Labels)
             {
                 if (i != "")
@@ -318,7 +319,7 @@ namespace ParticleEditor
                     if (uidata.YMin < min)
                         min = uidata.YMin;
 
-                    if (uidata.XMax > max)
+                    if (uidata.YMax > max)
                         max = uidata.YMax;
                 }
                 cur++;

@@ -81,6 +81,7 @@ namespace ParticleEditor
             DataMod.LoadXmlStruct(msg, data);
 
             keyframe.ConfigureEditor(uidata);
+            keyframe.SetInitialData(data);
         }
         
         //call when the PS is unloaded

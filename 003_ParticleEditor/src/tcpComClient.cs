@@ -16,7 +16,7 @@ namespace ParticleEditor
         private int m_PortNumber = 16000;
 
         private TcpClient m_Client;
-        private static bool m_Connected;
+        private bool m_Connected;
         private int m_NumBytesToRead;
         private tcpByteBuffer m_CurPacket;
         private tcpByteBuffer m_Ping = new tcpByteBuffer(8);
@@ -101,7 +101,6 @@ namespace ParticleEditor
             {
                 this.Disconnect();
             }
-            this.m_Client = new TcpClient();
 
             try
             {
@@ -203,6 +202,7 @@ namespace ParticleEditor
             }
             catch (Exception)
             {
+                this.m_CurPacket = null;
             }
         }
 
@@ -243,7 +243,7 @@ namespace ParticleEditor
         protected void ContinuePacket()
         {
             byte[] data = new byte[m_NumBytesToRead];
-            if(this.ReadData(data, this.m_NumBytesToRead, true) <= 0)
+            if(this.ReadData(data, this.m_NumBytesToRead, true) <= 0 || !m_Connected)
             {
                 return;
             }
@@ -305,6 +305,7 @@ namespace ParticleEditor
             catch
             {
                 Disconnect();
+                return 0;
             }
             return numBytesToWrite;
         }
@@ -319,6 +320,10 @@ namespace ParticleEditor
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && this.m_Client != null)
+            {
+                this.m_Client.Close();
             }
             base.Dispose(disposing);
         }
