@@ -54,8 +54,8 @@ namespace Tests
 				s.m_Game.m_Effects.RemoveAll(e => e.m_Name == "fire");
 				ed.m_Files.Enqueue(new[] { Path.Combine(s.m_DataDir, "fire.effectrule") });
 				ed.Click("m_MenuBatchLoad");
-				Session.Until(() => s.Log.Contains("kMSG_BATCHLOADEFFECTRULE fire"));
-				Assert.Equal(2, s.m_Game.m_Effects.Count);
+				// The stand-in logs a message before it applies it.
+				Session.Until(() => s.Log.Contains("kMSG_BATCHLOADEFFECTRULE fire") && s.m_Game.m_Effects.Count == 2);
 
 				ed.Click("m_ButtonEffectProfile");
 				Session.Until(() => Items(ed.Get<ListBox>("m_ListProfile")).Contains("    Events: 2"));
@@ -88,7 +88,7 @@ namespace Tests
 				ed.m_Files.Enqueue(new[] { list });
 				ed.Click("m_MenuLoadEffectList");
 				Session.Until(() => s.Log.Contains("kMSG_REQUEST_LOAD_EFFECTLIST"));
-				Session.Until(() => ed.Get<ListBox>("m_ListEffects").Items.Count == 2);
+				Session.Until(() => ed.Get<ListBox>("m_ListEffects").Items.Count == 2 && s.m_Game.m_Effects.Count == 2);
 				Assert.Equal(new[] { "fire", "smoke" }, s.m_Game.m_Effects.Select(e => e.m_Name));
 
 				Label label = (Label)typeof(SavingPopup).GetField("m_LabelName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ed.m_SavingPopup);
