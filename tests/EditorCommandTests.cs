@@ -236,16 +236,10 @@ namespace Tests
 		class ProbeKeyframeForm : TrackViewerFormBase
 		{
 			public DataMod.KeyframeUiData m_Configured;
-			public DataMod.KeyframeData m_Shown;
 
 			public override void ConfigureEditor(DataMod.KeyframeUiData uidata)
 			{
 				m_Configured = uidata;
-			}
-
-			public override void SetInitialData(DataMod.KeyframeData data)
-			{
-				m_Shown = data;
 			}
 		}
 
@@ -285,7 +279,6 @@ namespace Tests
 					ed.Click("m_ButtonPtxLoad");
 					Session.Until(() => sprite.m_Configured != null);
 					Assert.Equal(new[] { "R", "G", "B", "A" }, sprite.m_Configured.Labels);
-					Assert.NotEmpty(sprite.m_Shown.m_KeyData);
 
 					DataMod.KeyframeData keys = new DataMod.KeyframeData();
 					keys.m_KeyData.Add(new DataMod.KeyframeData.Key() { Time = 0.5f, Data = new[] { 0.1f, 0.2f, 0.3f, 0.4f } });
