@@ -2073,6 +2073,7 @@ namespace ragKeyframeEditorControl
 			dlg.ColorChanged += new ColorSelectedEventHandler(OnColorChanged);
 			dlg.UseAlpha = false;
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
 
 		public void ShowAlphaPicker(KeyPeg peg)

@@ -24,7 +24,7 @@ namespace Sano.PersonalProjects.ColorPicker.Controls
 		}
 	}
 
-	public class ColorPickerDialog
+	public class ColorPickerDialog : IDisposable
 	{
 		private Color m_CurrentColor = Color.White;
 		private bool m_UseAlpha = true;
@@ -61,6 +61,12 @@ namespace Sano.PersonalProjects.ColorPicker.Controls
 				}
 				return result;
 			}
+		}
+
+		// Drops the ColorChanged handlers, so the dialog no longer holds its caller.
+		public void Dispose()
+		{
+			ColorChanged = null;
 		}
 	}
 }
