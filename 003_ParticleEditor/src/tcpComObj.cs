@@ -1,9 +1,4 @@
-#region
-
 using MessageHandling;
-
-
-#endregion
 
 namespace ParticleEditor
 {
