@@ -379,24 +379,24 @@ namespace ParticleEditor
                 // Looking the name up again means a duplicate name later in the same reply updates
                 // the entry already added instead of adding a second one. Each duplicate also
                 // raises m_RefCount one more time.
-                DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_EffectRuleList, name);
-                if (obj2==null)
+                DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_EffectRuleList, name);
+                if (entry==null)
                 {
-                    obj2 = new DataMod.dtaObject();
-                    m_DataModel.m_EffectRuleList.Add(obj2);
+                    entry = new DataMod.dtaObject();
+                    m_DataModel.m_EffectRuleList.Add(entry);
                 }
-                obj2.m_Name = name;
-                obj2.m_Hash = hash;
-                obj2.m_ClassName = "ptxEffectRule";
+                entry.m_Name = name;
+                entry.m_Hash = hash;
+                entry.m_ClassName = "ptxEffectRule";
                 // m_RefCount counts how often the name appeared in this reply; the entries are new
                 // after the Clear above, so each one starts from zero.
-                obj2.m_RefCount++;
+                entry.m_RefCount++;
 
                 DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {
-                    obj2.m_Object = oldObj.m_Object;
+                    entry.m_Object = oldObj.m_Object;
                 }
             }
             m_GUI.BuildEffectList();
@@ -419,22 +419,22 @@ namespace ParticleEditor
                 string name = msg.Read_const_char();
                 int hash = (int)msg.Read_u32();
 
-                DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_EmitRuleList, name);
-                if (obj2==null)
+                DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_EmitRuleList, name);
+                if (entry==null)
                 {
-                    obj2 = new DataMod.dtaObject();
-                    m_DataModel.m_EmitRuleList.Add(obj2);
+                    entry = new DataMod.dtaObject();
+                    m_DataModel.m_EmitRuleList.Add(entry);
                 }
-                obj2.m_Name = name;
-                obj2.m_Hash = hash;
-                obj2.m_ClassName = "ptxEmitterRule";
-                obj2.m_RefCount++;
+                entry.m_Name = name;
+                entry.m_Hash = hash;
+                entry.m_ClassName = "ptxEmitterRule";
+                entry.m_RefCount++;
 
                 DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {
-                    obj2.m_Object = oldObj.m_Object;
+                    entry.m_Object = oldObj.m_Object;
                 }
             }
             m_GUI.BuildEmitterList();
@@ -458,22 +458,22 @@ namespace ParticleEditor
                 string name = msg.Read_const_char();
                 int hash = (int)msg.Read_u32();
 
-                DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_PtxRuleList, name);
-                if (obj2==null)
+                DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_PtxRuleList, name);
+                if (entry==null)
                 {
-                    obj2 = new DataMod.dtaObject();
-                    m_DataModel.m_PtxRuleList.Add(obj2);
+                    entry = new DataMod.dtaObject();
+                    m_DataModel.m_PtxRuleList.Add(entry);
                 }
-                obj2.m_Name = name;
-                obj2.m_Hash = hash;
-                obj2.m_ClassName = "ptxparticlerule";
-                obj2.m_RefCount++;
+                entry.m_Name = name;
+                entry.m_Hash = hash;
+                entry.m_ClassName = "ptxparticlerule";
+                entry.m_RefCount++;
 
                 DataMod.dtaObject oldObj = m_DataModel.GetObject(oldList, name);
 
                 if (oldObj!=null)
                 {
-                    obj2.m_Object = oldObj.m_Object;
+                    entry.m_Object = oldObj.m_Object;
                 }                
             }
             m_GUI.BuildPtxList();
@@ -565,21 +565,21 @@ namespace ParticleEditor
             string name = msg.Read_const_char();
             // An info reply for a name that is not in the current effect list is ignored. The list
             // has to be received before any details can be stored.
-            DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_EffectRuleList, name);
+            DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_EffectRuleList, name);
 
-            if (obj2==null)
+            if (entry==null)
             {
                 return;
             }
 
             // The detail object is created lazily, on the first info reply, and reused on later
             // ones.
-            if(obj2.m_Object == null)
+            if(entry.m_Object == null)
             {
-                obj2.m_Object = new DataMod.dtaEffectRuleStd();
+                entry.m_Object = new DataMod.dtaEffectRuleStd();
             }
 
-            (obj2.m_Object as DataMod.dtaEffectRuleStd).LoadFromByteBuffer(msg);
+            (entry.m_Object as DataMod.dtaEffectRuleStd).LoadFromByteBuffer(msg);
             m_GUI.DisplayEffect(name);
         }
 
@@ -589,18 +589,18 @@ namespace ParticleEditor
             msg.SetReadPos(8);
             string name = msg.Read_const_char();
             // An emitter that is not in the list is ignored, the same way as for effects.
-            DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_EmitRuleList, name);
-            if (obj2==null)
+            DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_EmitRuleList, name);
+            if (entry==null)
             {
                 return;
             }
 
-            if(obj2.m_Object == null)
+            if(entry.m_Object == null)
             {
-                obj2.m_Object = new DataMod.dtaStdEmitRule();
+                entry.m_Object = new DataMod.dtaStdEmitRule();
             }
 
-            (obj2.m_Object as DataMod.dtaStdEmitRule).LoadFromByteBuffer(msg);
+            (entry.m_Object as DataMod.dtaStdEmitRule).LoadFromByteBuffer(msg);
             m_GUI.DisplayEmitter(name);
         }
 
@@ -610,20 +610,20 @@ namespace ParticleEditor
             msg.SetReadPos(8);
             string name = msg.Read_const_char();
             string ruleType = msg.Read_const_char();
-            DataMod.dtaObject obj2 = m_DataModel.GetObject(m_DataModel.m_PtxRuleList, name);
-            if (obj2 == null)
+            DataMod.dtaObject entry = m_DataModel.GetObject(m_DataModel.m_PtxRuleList, name);
+            if (entry == null)
             {
                 return;
             }
             // A rule object is created only for the "ptxparticlerule" type. For any other type, a
             // name that has no object yet falls through to the null check below and the reply is
             // dropped.
-            if(obj2.m_Object == null && ruleType == "ptxparticlerule")
+            if(entry.m_Object == null && ruleType == "ptxparticlerule")
             {
-                obj2.m_Object = new DataMod.dtaPtxRuleBehavior();     
+                entry.m_Object = new DataMod.dtaPtxRuleBehavior();     
             }
 
-            DataMod.dtaPtxRule ptxRule = obj2.m_Object as DataMod.dtaPtxRule;
+            DataMod.dtaPtxRule ptxRule = entry.m_Object as DataMod.dtaPtxRule;
 
             if (ptxRule == null)
             {
