@@ -51,7 +51,7 @@ namespace ParticleEditor
             }
             set
             {
-                IPAddress ip = new IPAddress(this.m_Address.GetAddressBytes());
+                IPAddress ip;
                 if (IPAddress.TryParse(value,out ip))
                 {
                     this.m_AddressString = ip.ToString();
