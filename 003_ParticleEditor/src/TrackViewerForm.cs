@@ -306,7 +306,6 @@ namespace ParticleEditor
         {
             float min = 10000;
             float max = -10000;
-            int cur = 0;
             m_Tg.Tracks.Clear();
             foreach (string i in uidata.Labels)
             {
@@ -322,7 +321,6 @@ namespace ParticleEditor
                     if (uidata.YMax > max)
                         max = uidata.YMax;
                 }
-                cur++;
             }
 
             m_Tv.TM.CommonData.SetYRange(min, max);
