@@ -265,9 +265,6 @@ namespace LORVIVIO.TrackViewer
 
                         foreach (var point in track.Track.Points)
                         {
-                            // These display values are computed but never used.
-                            double xDisplayValue = HorizTimeline.PhaseToDisplay(point.X);
-                            double yDisplayValue = VertTimeline.PhaseToDisplay(point.Y);
                             double xPixelValue = HorizTimeline.PhaseToPixel(point.X);
                             double yPixelValue = VertTimeline.PhaseToPixel(point.Y);
 

@@ -52,9 +52,9 @@ namespace LORVIVIO.TrackViewer
                 // The value must arrive boxed as a decimal. This inverts Convert, e.g. 50 with
                 // XMin 0 and XMax 200 gives 0.25; equal Min and Max divide by zero.
                 if (lConverterData.OpAxis == Axis.X)
-                    return ((double)(Decimal.ToDouble((decimal)value) - lConverterData.CommonData.XMin) / (lConverterData.CommonData.XMax - lConverterData.CommonData.XMin));
+                    return ((Decimal.ToDouble((decimal)value) - lConverterData.CommonData.XMin) / (lConverterData.CommonData.XMax - lConverterData.CommonData.XMin));
                 else
-                    return ((double)(Decimal.ToDouble((decimal)value) - lConverterData.CommonData.YMin) / (lConverterData.CommonData.YMax - lConverterData.CommonData.YMin));
+                    return ((Decimal.ToDouble((decimal)value) - lConverterData.CommonData.YMin) / (lConverterData.CommonData.YMax - lConverterData.CommonData.YMin));
             }
             else
             {

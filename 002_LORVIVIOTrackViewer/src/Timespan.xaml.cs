@@ -124,8 +124,6 @@ namespace LORVIVIO.TrackViewer
 			double labelHigh = grid_height;
 
 			double labelBaseline = grid_height - 5;
-            // Define Local Variables
-            double viewRange = this.WinTimeline.DisplayViewRange;
 
 			// Draw Ticks
 
