@@ -666,8 +666,6 @@ namespace ragKeyframeEditorControl
 		/// </summary>
 		public static Vector4 RGBToHSB(Vector4 rgb)
 		{
-			double hDiff;
-			double sDiff;
 			double bDiff;
 			double maxInd;
 			double minInd;
@@ -1341,24 +1339,24 @@ namespace ragKeyframeEditorControl
 			if (m_PegDataArray.Count == 0) return;
 
 			m_KeyframeData.Add(m_PegDataArray[0]);
-			Keyframe A, M, B;
+			Keyframe cur, prev, next;
 			for (int i = 1; i < m_PegDataArray.Count; ++i)
 			{
-				A = m_PegDataArray[i];
-				M = m_PegDataArray[i - 1];
-				B = null;
+				cur = m_PegDataArray[i];
+				prev = m_PegDataArray[i - 1];
+				next = null;
 				if (i + 1 < m_PegDataArray.Count)
-					B = m_PegDataArray[i + 1];
+					next = m_PegDataArray[i + 1];
 
-				if (B != null)
+				if (next != null)
 				{
-					if (A.RGBAIsImportant(M, B))
-						m_KeyframeData.Add(new Keyframe(A));
+					if (cur.RGBAIsImportant(prev, next))
+						m_KeyframeData.Add(new Keyframe(cur));
 				}
 				else
 				{
-					if (!A.RGBAIsEqualTo(M.m_ColorRGB))
-						m_KeyframeData.Add(new Keyframe(A));
+					if (!cur.RGBAIsEqualTo(prev.m_ColorRGB))
+						m_KeyframeData.Add(new Keyframe(cur));
 				}
 			}
 
@@ -1416,48 +1414,48 @@ namespace ragKeyframeEditorControl
 
 			for (int i = 1; i < alphaframes.Count; ++i)
 			{
-				Keyframe kfC = alphaframes[i];
-				Keyframe kfB = alphaframes[i - 1];
-				Keyframe kfA = null;
+				Keyframe cur = alphaframes[i];
+				Keyframe prev = alphaframes[i - 1];
+				Keyframe next = null;
 				if (i + 1 < alphaframes.Count)
-					kfA = alphaframes[i + 1];
+					next = alphaframes[i + 1];
 
-				if (kfA != null)
+				if (next != null)
 				{
 					// A key whose alpha is exactly halfway between its neighbours is passed as the
 					// midpoint of the following key instead of being added.
-					if (kfC.AIsMidpointOf(kfB, kfA))
+					if (cur.AIsMidpointOf(prev, next))
 					{
-						AddAlphaKey(kfA.m_Time, kfA.m_ColorRGB, kfC);
+						AddAlphaKey(next.m_Time, next.m_ColorRGB, cur);
 						i += 1;
 					}
 					else
-						AddAlphaKey(kfC.m_Time, kfC.m_ColorRGB);
+						AddAlphaKey(cur.m_Time, cur.m_ColorRGB);
 				}
 				else
-					AddAlphaKey(kfC.m_Time, kfC.m_ColorRGB);
+					AddAlphaKey(cur.m_Time, cur.m_ColorRGB);
 			}
 
 			for (int i = 1; i < colorframes.Count; ++i)
 			{
-				Keyframe kfC = colorframes[i];
-				Keyframe kfB = colorframes[i - 1];
-				Keyframe kfA = null;
+				Keyframe cur = colorframes[i];
+				Keyframe prev = colorframes[i - 1];
+				Keyframe next = null;
 				if (i + 1 < colorframes.Count)
-					kfA = colorframes[i + 1];
+					next = colorframes[i + 1];
 
-				if (kfA != null)
+				if (next != null)
 				{
-					if (kfC.RGBIsMidpointOf(kfB, kfA))
+					if (cur.RGBIsMidpointOf(prev, next))
 					{
-						AddColorKey(kfA.m_Time, kfA.m_ColorRGB, kfC);
+						AddColorKey(next.m_Time, next.m_ColorRGB, cur);
 						i += 1;
 					}
 					else
-						AddColorKey(kfC.m_Time, kfC.m_ColorRGB);
+						AddColorKey(cur.m_Time, cur.m_ColorRGB);
 				}
 				else
-					AddColorKey(kfC.m_Time, kfC.m_ColorRGB);
+					AddColorKey(cur.m_Time, cur.m_ColorRGB);
 			}
 		}
 
@@ -1538,10 +1536,8 @@ namespace ragKeyframeEditorControl
 		{
 			public int Compare(KeyPeg x, KeyPeg y)
 			{
-				KeyPeg a = x;
-				KeyPeg b = y;
-				if (a.m_KeyData.m_Time < b.m_KeyData.m_Time) return -1;
-				if (a.m_KeyData.m_Time > b.m_KeyData.m_Time) return 1;
+				if (x.m_KeyData.m_Time < y.m_KeyData.m_Time) return -1;
+				if (x.m_KeyData.m_Time > y.m_KeyData.m_Time) return 1;
 				return 0;      
 			}
 		}
@@ -1550,10 +1546,8 @@ namespace ragKeyframeEditorControl
 		{
 			public int Compare(Keyframe x, Keyframe y)
 			{
-				Keyframe a = x;
-				Keyframe b = y;
-				if (a.m_Time < b.m_Time) return -1;
-				if (a.m_Time > b.m_Time) return 1;
+				if (x.m_Time < y.m_Time) return -1;
+				if (x.m_Time > y.m_Time) return 1;
 				return 0;      
 			}
 		}
@@ -1989,11 +1983,11 @@ namespace ragKeyframeEditorControl
 		/// </summary>
 		private void CreateGradient()
 		{
-			HatchBrush m_CheckBoard = new HatchBrush(HatchStyle.LargeCheckerBoard,
+			HatchBrush checkBoard = new HatchBrush(HatchStyle.LargeCheckerBoard,
 				Color.FromArgb(204, 204, 204), Color.FromArgb(255, 255, 255));
 
-			m_OffScreenDC.FillRectangle(m_CheckBoard, 0, 0, PanelWorkspace.Width, PanelWorkspace.Height);
-			m_CheckBoard.Dispose();
+			m_OffScreenDC.FillRectangle(checkBoard, 0, 0, PanelWorkspace.Width, PanelWorkspace.Height);
+			checkBoard.Dispose();
 
 
 			if (m_PegDataArray.Count >= 1)
